@@ -15,6 +15,10 @@ namespace SelviMex
         // Contact Email Id
         public static string ContactEmail { get; } = "kontakt@dealer-news.example";
 
+        // REST server of the news site; SELVIMEX_API_URL points the app at another one, such as
+        // the stand-in on 127.0.0.1. The address ends with a slash, as request paths are relative.
+        public static string RestApiBaseUrl { get; } = System.Environment.GetEnvironmentVariable("SELVIMEX_API_URL") ?? "https://api.dealer-news.example/";
+
         /// <summary>
         /// Page ids are kept as strings, not numbers.
         /// </summary>

@@ -105,8 +105,8 @@ namespace SelviMex.ViewModels
             Title = "Einstellungen";
             NavToSimpleContentCommand = new AsyncCommand<string>(OnNavToSimpleContent);
             SendContactEmailCommand = new AsyncCommand(SendContactEmail);
-            ToogleNotificationsWidgetCommand = new Command(ToogleNotificationsWidget);
-            ToggledConfigSwitchCommand = new Command<NotificationConfigItem>(ToggledConfigSwitch);
+            ToogleNotificationsWidgetCommand = new Xamarin.Forms.Command(ToogleNotificationsWidget);
+            ToggledConfigSwitchCommand = new Xamarin.Forms.Command<NotificationConfigItem>(ToggledConfigSwitch);
             NavToHomeCommand = new AsyncCommand(OnNavToHome);
 
 

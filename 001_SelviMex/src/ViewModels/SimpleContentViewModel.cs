@@ -6,7 +6,7 @@ using SelviMex.Services;
 using MvvmHelpers.Commands;
 using Xamarin.Forms;
 using IQueryAttributable = Xamarin.Forms.IQueryAttributable;
-using HttpUtility = System.Web.HttpUtility;
+using HttpUtility = System.Net.WebUtility;
 
 namespace SelviMex.ViewModels
 {

@@ -5,7 +5,6 @@ using SelviMex.Services;
 using MvvmHelpers;
 using MvvmHelpers.Commands;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -7,13 +7,17 @@ namespace SelviMex.Views {
 
     public partial class AltHomepage : global::Xamarin.Forms.ContentPage {
 
-        private object LoadTeaserTemplate() {
+        sealed class b {
+            internal object[] parentValues;
+            internal AltHomepage root;
+
+        internal object LoadDataTemplate() {
             // Looks up a static resource the way XAML does: page resources first, then application
             // resources. A missing key throws instead of returning null, so a renamed style fails
             // on the first teaser built.
             object Resource(string key) {
                 object value;
-                if (Resources != null && Resources.TryGetValue(key, out value))
+                if (root.Resources != null && root.Resources.TryGetValue(key, out value))
                     return value;
                 if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
                     return value;
@@ -40,7 +44,7 @@ namespace SelviMex.Views {
             var detailTap = new TapGestureRecognizer();
             // The command is taken from the BindingContext of cv, not from the item, because the
             // item is the card's own context; the item itself goes out as the parameter.
-            detailTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToDetailCommand", source: cv));
+            detailTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToDetailCommand", source: root.cv));
             detailTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
             grid.GestureRecognizers.Add(detailTap);
 
@@ -127,7 +131,7 @@ namespace SelviMex.Views {
             var tagTap = new TapGestureRecognizer();
             // Same pattern as the card tap: the command comes from cv's context and the whole item
             // is passed, so the handler gets the tag from the item.
-            tagTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToTagCommand", source: cv));
+            tagTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToTagCommand", source: root.cv));
             tagTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
             tagLabel.GestureRecognizers.Add(tagTap);
             var tagText = new FormattedString();
@@ -162,7 +166,7 @@ namespace SelviMex.Views {
             // The headline has its own tap handler for the same detail command, so taps on the
             // text also open the article.
             var headlineTap = new TapGestureRecognizer();
-            headlineTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToDetailCommand", source: cv));
+            headlineTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToDetailCommand", source: root.cv));
             headlineTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
             headlineStack.GestureRecognizers.Add(headlineTap);
             var headline = new Label();
@@ -184,6 +188,7 @@ namespace SelviMex.Views {
             grid.Children.Add(bottom);
             frame.Content = grid;
             return frame;
+        }
         }
     }
 }

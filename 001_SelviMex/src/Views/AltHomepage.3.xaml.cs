@@ -1,10 +1,5 @@
 using SelviMex.DataTemplateSelectors;
 using SelviMex.Models;
-using SelviMex.Models.Contentstack;
-using SelviMex.Services.DataStore;
-using SelviMex.Services.Googletagmanager;
-using SelviMex.Services.Navigation;
-using SelviMex.Services.Settings;
 using SelviMex.ViewModels;
 using FFImageLoading.Forms;
 using Newtonsoft.Json;
@@ -16,9 +11,15 @@ using Xamarin.Forms.Xaml;
 
 namespace SelviMex.Views
 {
-    [XamlFilePath("Views/AltHomepage.xaml")]
     public partial class AltHomepage : ContentPage
     {
+        sealed class c
+        {
+            internal object[] parentValues;
+            internal AltHomepage root;
+
+            internal object LoadDataTemplate() => CreateTeaserTemplate().CreateContent();
+
         /// <summary>
         /// Builds the card template for the teaser list: a cached picture, a dark overlay and the
         /// headline share one grid cell, so they stack in the order they are added.
@@ -31,7 +32,7 @@ namespace SelviMex.Views
                 // The command lives on the page's view model, not on the teaser item, so the
                 // binding reaches it through cv's BindingContext instead of the card's own
                 // context.
-                tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenWebCommand", source: cv));
+                tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenWebCommand", source: root.cv));
                 // "." passes the whole teaser item to the command as its parameter.
                 tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
 
@@ -62,7 +63,7 @@ namespace SelviMex.Views
                 object headlineStyle;
                 // A page-level style takes precedence; the application resources are only tried
                 // when the page has no TeaserHeadline entry.
-                if (!Resources.TryGetValue("TeaserHeadline", out headlineStyle))
+                if (!root.Resources.TryGetValue("TeaserHeadline", out headlineStyle))
                     Application.Current.Resources.TryGetValue("TeaserHeadline", out headlineStyle);
 
                 var headline = new Label
@@ -119,6 +120,7 @@ namespace SelviMex.Views
                     Content = content
                 };
             });
+        }
         }
     }
 }

@@ -6,6 +6,10 @@ namespace SelviMex.Views {
     
     [XamlFilePathAttribute("Views/AltHomepage.xaml")]
     public partial class AltHomepage : ContentPage {
+        private SelviMex.ViewModels.HomeViewModel vm;
+        private CollectionView cv;
+        private IndicatorView indicatorView;
+
         /// <summary>
         /// Builds the home page in code; templates registered before the selector uses them.
         /// </summary>
@@ -68,6 +72,7 @@ namespace SelviMex.Views {
             pageResources.Add("SliderItemTemplate", sliderItemTemplate);
 
             homeSliderTemplateSelector.SliderItemTemplate = sliderItemTemplate;
+            homeSliderTemplateSelector.LinkedSliderItemTemplate = sliderItemTemplate;
             homeSliderTemplateSelector.ArticleSliderTemplate = articleSliderTemplate;
             pageResources.Add("homeSliderTemplateSelector", homeSliderTemplateSelector);
 
@@ -154,6 +159,177 @@ namespace SelviMex.Views {
             contentLayout.Children.Add(articlesView);
             refreshView.Content = contentLayout;
             this.Content = refreshView;
+        }
+
+        /// <summary>
+        /// Builds one article of the list: separator, picture with gallery badge, date, tag and
+        /// advert marker, headline and teaser. Taps reach the commands through cv's BindingContext
+        /// and pass the article itself.
+        /// </summary>
+        sealed class d {
+            internal object[] parentValues;
+            internal AltHomepage root;
+
+            internal object LoadDataTemplate() {
+                var frame = new Frame();
+                var cardLayout = new StackLayout();
+                var separator = new BoxView();
+                var imageGrid = new Grid();
+                var imageTap = new TapGestureRecognizer();
+                var imageRow = new RowDefinition();
+                var image = new CachedImage();
+                var galleryBadge = new StackLayout();
+                var galleryTrigger = new DataTrigger(typeof(StackLayout));
+                var galleryIcon = new Image();
+                var galleryLabel = new Label();
+                var metaLayout = new StackLayout();
+                var dateLabel = new Label();
+                var dateText = new FormattedString();
+                var dateSpan = new Span();
+                var tagLabel = new Label();
+                var tagTrigger = new DataTrigger(typeof(Label));
+                var tagTap = new TapGestureRecognizer();
+                var tagText = new FormattedString();
+                var hashSpan = new Span();
+                var tagSpan = new Span();
+                var advertorialFrame = new Frame();
+                var advertorialLabel = new Label();
+                var advertorialTrigger = new DataTrigger(typeof(Frame));
+                var headlineLayout = new StackLayout();
+                var headlineTap = new TapGestureRecognizer();
+                var headlineLabel = new Label();
+                var headlineText = new FormattedString();
+                var kickerSpan = new Span();
+                var colonSpan = new Span();
+                var titleSpan = new Span();
+                var teaserLayout = new StackLayout();
+                var teaserTap = new TapGestureRecognizer();
+                var teaserLabel = new Label();
+                var teaserText = new FormattedString();
+                var teaserSpan = new Span();
+                var spaceSpan = new Span();
+                var moreSpan = new Span();
+
+                frame.Margin = new Thickness(0.0);
+                frame.Padding = new Thickness(0.0);
+                frame.BackgroundColor = Color.White;
+                frame.CornerRadius = 0.0f;
+                frame.HasShadow = false;
+
+                separator.HeightRequest = 1.0;
+                separator.BackgroundColor = Color.FromHex("#d6d6d6");
+                separator.Margin = new Thickness(20.0, 25.0);
+                cardLayout.Children.Add(separator);
+
+                imageGrid.Margin = new Thickness(0.0);
+                imageGrid.Padding = new Thickness(0.0);
+                imageGrid.ColumnSpacing = 0.0;
+                imageGrid.RowSpacing = 0.0;
+                imageTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToDetailCommand", source: root.cv));
+                imageTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                imageGrid.GestureRecognizers.Add(imageTap);
+                imageRow.Height = new GridLength(192);
+                imageGrid.RowDefinitions.Add(imageRow);
+
+                Grid.SetRow(image, 0);
+                image.HorizontalOptions = LayoutOptions.CenterAndExpand;
+                image.VerticalOptions = LayoutOptions.CenterAndExpand;
+                image.CacheDuration = System.TimeSpan.FromDays(30);
+                image.DownsampleToViewSize = true;
+                image.SetBinding(CachedImage.SourceProperty, new Binding("ImageUrl"));
+                image.Aspect = Aspect.AspectFill;
+                image.WidthRequest = 690.0;
+                image.HeightRequest = 389.0;
+                image.BitmapOptimizations = true;
+                imageGrid.Children.Add(image);
+
+                Grid.SetRow(galleryBadge, 0);
+                galleryBadge.Style = (Style) Application.Current.Resources["ImageIconBadge"];
+                galleryTrigger.Binding = new Binding("HasGallery");
+                galleryTrigger.Value = "0";
+                galleryTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
+                galleryBadge.Triggers.Add(galleryTrigger);
+                galleryIcon.Source = (ImageSource) Application.Current.Resources["IconBadgeCamera"];
+                galleryBadge.Children.Add(galleryIcon);
+                galleryLabel.Style = (Style) Application.Current.Resources["ImageIconBadgeLabel"];
+                galleryLabel.Text = "Bildergalerie";
+                galleryBadge.Children.Add(galleryLabel);
+                imageGrid.Children.Add(galleryBadge);
+                cardLayout.Children.Add(imageGrid);
+
+                metaLayout.Orientation = StackOrientation.Vertical;
+                metaLayout.Padding = new Thickness(20.0, 10.0);
+
+                dateLabel.Style = (Style) Application.Current.Resources["ArticleTeaserOnlineDate"];
+                dateSpan.SetBinding(Span.TextProperty, new Binding("OnlineDate", stringFormat: "{0:dd.MM.yyyy}"));
+                dateText.Spans.Add(dateSpan);
+                dateLabel.FormattedText = dateText;
+                metaLayout.Children.Add(dateLabel);
+
+                tagLabel.Style = (Style) Application.Current.Resources["ArticleTeaserTagLink"];
+                tagLabel.Padding = new Thickness(10.0, 0.0);
+                tagTrigger.Binding = new Binding("HasTag");
+                tagTrigger.Value = "false";
+                tagTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
+                tagLabel.Triggers.Add(tagTrigger);
+                tagTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToTagCommand", source: root.cv));
+                tagTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                tagLabel.GestureRecognizers.Add(tagTap);
+                hashSpan.Text = "#";
+                hashSpan.TextDecorations = TextDecorations.Underline;
+                tagText.Spans.Add(hashSpan);
+                tagSpan.SetBinding(Span.TextProperty, new Binding("TruncatedTagLabel"));
+                tagSpan.TextDecorations = TextDecorations.Underline;
+                tagText.Spans.Add(tagSpan);
+                tagLabel.FormattedText = tagText;
+                metaLayout.Children.Add(tagLabel);
+
+                advertorialFrame.Style = (Style) Application.Current.Resources["ArticleTeaserAdvertorialFrame"];
+                advertorialLabel.Style = (Style) Application.Current.Resources["ArticleTeaserAdvertorialLabel"];
+                advertorialLabel.Text = "Anzeige";
+                advertorialFrame.Content = advertorialLabel;
+                advertorialTrigger.Binding = new Binding("Type");
+                advertorialTrigger.Value = "advArticle";
+                advertorialTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = true });
+                advertorialFrame.Triggers.Add(advertorialTrigger);
+                metaLayout.Children.Add(advertorialFrame);
+                cardLayout.Children.Add(metaLayout);
+
+                headlineLayout.Padding = new Thickness(20.0, 5.0, 20.0, 5.0);
+                headlineTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToDetailCommand", source: root.cv));
+                headlineTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                headlineLayout.GestureRecognizers.Add(headlineTap);
+                headlineLabel.Style = (Style) Application.Current.Resources["TeaserHeadline"];
+                kickerSpan.SetBinding(Span.TextProperty, new Binding("Kicker"));
+                headlineText.Spans.Add(kickerSpan);
+                colonSpan.Text = ": ";
+                headlineText.Spans.Add(colonSpan);
+                titleSpan.SetBinding(Span.TextProperty, new Binding("Title"));
+                headlineText.Spans.Add(titleSpan);
+                headlineLabel.FormattedText = headlineText;
+                headlineLayout.Children.Add(headlineLabel);
+                cardLayout.Children.Add(headlineLayout);
+
+                teaserLayout.Padding = new Thickness(20.0, 5.0, 20.0, 5.0);
+                teaserTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToDetailCommand", source: root.cv));
+                teaserTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                teaserLayout.GestureRecognizers.Add(teaserTap);
+                teaserLabel.Style = (Style) Application.Current.Resources["BodyFontLight"];
+                teaserSpan.SetBinding(Span.TextProperty, new Binding("Teaser"));
+                teaserText.Spans.Add(teaserSpan);
+                spaceSpan.Text = " ";
+                teaserText.Spans.Add(spaceSpan);
+                moreSpan.Text = "Mehr Anzeigen...";
+                moreSpan.Style = (Style) Application.Current.Resources["BodyFontLightLink"];
+                moreSpan.TextDecorations = TextDecorations.Underline;
+                teaserText.Spans.Add(moreSpan);
+                teaserLabel.FormattedText = teaserText;
+                teaserLayout.Children.Add(teaserLabel);
+                cardLayout.Children.Add(teaserLayout);
+
+                frame.Content = cardLayout;
+                return frame;
+            }
         }
     }
 }

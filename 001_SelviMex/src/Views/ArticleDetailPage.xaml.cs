@@ -8,7 +8,6 @@ using SelviMex.ViewModels;
 using MvvmHelpers.Commands;
 using Syncfusion.SfRating.XForms;
 using Xamarin.CommunityToolkit.Behaviors;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

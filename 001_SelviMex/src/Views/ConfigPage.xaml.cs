@@ -12,6 +12,7 @@ namespace SelviMex.Views
 		public ConfigPage()
 		{
 			InitializeComponent();
+			BindingContext = new ConfigViewModel();
 		}
 
 		/// <summary>
@@ -20,7 +21,7 @@ namespace SelviMex.Views
 		/// </summary>
 		private void InitializeComponent()
 		{
-			SetBinding(TitleProperty, nameof(ConfigViewModel.Title));
+			this.SetBinding(TitleProperty, nameof(ConfigViewModel.Title));
 
 			var homeButton = new Button { Text = "Home" };
 			homeButton.SetBinding(Button.CommandProperty, nameof(ConfigViewModel.NavToHomeCommand));
@@ -47,13 +48,34 @@ namespace SelviMex.Views
 			};
 			NotificationTopics.SetBinding(IsVisibleProperty, nameof(ConfigViewModel.IsNotificicationTopicsVisible));
 
+			var contactButton = new Button { Text = "Kontakt" };
+			contactButton.SetBinding(Button.CommandProperty, nameof(ConfigViewModel.SendContactEmailCommand));
+
 			Content = new ScrollView
 			{
 				Content = new StackLayout
 				{
-					Children = { homeButton, notificationsHeader, NotificationTopics }
+					Children =
+					{
+						homeButton, notificationsHeader, NotificationTopics,
+						CreateSimpleContentButton("Impressum", nameof(ConfigViewModel.PageIdImpress)),
+						CreateSimpleContentButton("AGB", nameof(ConfigViewModel.PageIdGtc)),
+						CreateSimpleContentButton("Datenschutz", nameof(ConfigViewModel.PageIdPrivacy)),
+						contactButton
+					}
 				}
 			};
+		}
+
+		/// <summary>
+		/// A button that opens the legal page whose id the view model's pageIdProperty holds.
+		/// </summary>
+		private static Button CreateSimpleContentButton(string text, string pageIdProperty)
+		{
+			var button = new Button { Text = text };
+			button.SetBinding(Button.CommandProperty, nameof(ConfigViewModel.NavToSimpleContentCommand));
+			button.SetBinding(Button.CommandParameterProperty, pageIdProperty);
+			return button;
 		}
 
 		private static View CreateTopicRow(string text, string itemProperty)

@@ -2,12 +2,17 @@ namespace SelviMex.Views
 {
     public partial class HomePage : global::Xamarin.Forms.ContentPage
     {
+        sealed class ArticleTeaserTemplateLoader
+        {
+            internal object[] parentValues;
+            internal HomePage root;
+
         /// <summary>
         /// Builds the visual tree for one feed card: separator, picture with gallery badge, meta
         /// row (date, tag, advert marker), headline and teaser. The returned object becomes the
         /// item view, and each item's data object is its binding context.
         /// </summary>
-        private object LoadDataTemplate()
+        internal object LoadDataTemplate()
         {
             global::Xamarin.Forms.Frame cardFrame = new global::Xamarin.Forms.Frame();
             cardFrame.Margin = new global::Xamarin.Forms.Thickness(0.0);
@@ -33,13 +38,13 @@ namespace SelviMex.Views
             // Binds through cv's BindingContext because the card's own context is the feed item,
             // which has no navigation command. Passing "." as parameter hands the whole item to
             // the command, so it knows which article to open.
-            imageTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("BindingContext.NavToDetailCommand", source: cv));
+            imageTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("BindingContext.NavToDetailCommand", source: root.cv));
             imageTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
             imageGrid.GestureRecognizers.Add(imageTap);
             global::Xamarin.Forms.RowDefinition imageRow = new global::Xamarin.Forms.RowDefinition();
             // Row height and image height both come from vm, not the item, so every card in the
             // feed gets the same picture height.
-            imageRow.SetBinding(global::Xamarin.Forms.RowDefinition.HeightProperty, new global::Xamarin.Forms.Binding("ImgHeightRequest", source: vm));
+            imageRow.SetBinding(global::Xamarin.Forms.RowDefinition.HeightProperty, new global::Xamarin.Forms.Binding("ImgHeightRequest", source: root.vm));
             imageGrid.RowDefinitions.Add(imageRow);
 
             global::FFImageLoading.Forms.CachedImage teaserImage = new global::FFImageLoading.Forms.CachedImage();
@@ -52,14 +57,14 @@ namespace SelviMex.Views
             teaserImage.DownsampleToViewSize = true;
             teaserImage.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new global::Xamarin.Forms.Binding("ImageUrl"));
             teaserImage.Aspect = global::Xamarin.Forms.Aspect.AspectFill;
-            teaserImage.SetBinding(global::Xamarin.Forms.VisualElement.HeightRequestProperty, new global::Xamarin.Forms.Binding("ImgHeightRequest", source: vm));
+            teaserImage.SetBinding(global::Xamarin.Forms.VisualElement.HeightRequestProperty, new global::Xamarin.Forms.Binding("ImgHeightRequest", source: root.vm));
             imageGrid.Children.Add(teaserImage);
 
             global::Xamarin.Forms.StackLayout galleryBadge = new global::Xamarin.Forms.StackLayout();
             // Placed in row 0 alongside the image, so the badge overlays the picture instead of
             // taking its own row; being added after the image puts it on top.
             global::Xamarin.Forms.Grid.SetRow(galleryBadge, 0);
-            galleryBadge.Style = (global::Xamarin.Forms.Style)FindResource("ImageIconBadge");
+            galleryBadge.Style = (global::Xamarin.Forms.Style)root.FindResource("ImageIconBadge");
             global::Xamarin.Forms.DataTrigger galleryTrigger = new global::Xamarin.Forms.DataTrigger(typeof(global::Xamarin.Forms.StackLayout));
             galleryTrigger.Binding = new global::Xamarin.Forms.Binding("HasGallery");
             // The trigger compares against the string "0". The badge hides only when HasGallery
@@ -68,11 +73,11 @@ namespace SelviMex.Views
             galleryTrigger.Setters.Add(new global::Xamarin.Forms.Setter { Property = global::Xamarin.Forms.VisualElement.IsVisibleProperty, Value = false });
             galleryBadge.Triggers.Add(galleryTrigger);
             global::Xamarin.Forms.Image galleryIcon = new global::Xamarin.Forms.Image();
-            galleryIcon.Source = (global::Xamarin.Forms.ImageSource)FindResource("IconBadgeCamera");
+            galleryIcon.Source = (global::Xamarin.Forms.ImageSource)root.FindResource("IconBadgeCamera");
             galleryBadge.Children.Add(galleryIcon);
             global::Xamarin.Forms.Label galleryLabel = new global::Xamarin.Forms.Label();
             galleryLabel.Text = "Bildergalerie";
-            galleryLabel.Style = (global::Xamarin.Forms.Style)FindResource("ImageIconBadgeLabel");
+            galleryLabel.Style = (global::Xamarin.Forms.Style)root.FindResource("ImageIconBadgeLabel");
             galleryBadge.Children.Add(galleryLabel);
             imageGrid.Children.Add(galleryBadge);
             cardLayout.Children.Add(imageGrid);
@@ -82,7 +87,7 @@ namespace SelviMex.Views
             metaLayout.Padding = new global::Xamarin.Forms.Thickness(20.0, 10.0);
 
             global::Xamarin.Forms.Label dateLabel = new global::Xamarin.Forms.Label();
-            dateLabel.Style = (global::Xamarin.Forms.Style)FindResource("ArticleTeaserOnlineDate");
+            dateLabel.Style = (global::Xamarin.Forms.Style)root.FindResource("ArticleTeaserOnlineDate");
             global::Xamarin.Forms.FormattedString dateText = new global::Xamarin.Forms.FormattedString();
             global::Xamarin.Forms.Span dateSpan = new global::Xamarin.Forms.Span();
             dateSpan.SetBinding(global::Xamarin.Forms.Span.TextProperty, new global::Xamarin.Forms.Binding("OnlineDate", stringFormat: "{0:dd.MM.yyyy}"));
@@ -91,7 +96,7 @@ namespace SelviMex.Views
             metaLayout.Children.Add(dateLabel);
 
             global::Xamarin.Forms.Label tagLabel = new global::Xamarin.Forms.Label();
-            tagLabel.Style = (global::Xamarin.Forms.Style)FindResource("ArticleTeaserTagLink");
+            tagLabel.Style = (global::Xamarin.Forms.Style)root.FindResource("ArticleTeaserTagLink");
             tagLabel.Padding = new global::Xamarin.Forms.Thickness(10.0, 0.0);
             global::Xamarin.Forms.DataTrigger tagTrigger = new global::Xamarin.Forms.DataTrigger(typeof(global::Xamarin.Forms.Label));
             tagTrigger.Binding = new global::Xamarin.Forms.Binding("HasTag");
@@ -103,7 +108,7 @@ namespace SelviMex.Views
             global::Xamarin.Forms.TapGestureRecognizer tagTap = new global::Xamarin.Forms.TapGestureRecognizer();
             // Same indirection as the detail tap: the command lives on cv's context and the tapped
             // item is the parameter.
-            tagTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("BindingContext.NavToTagCommand", source: cv));
+            tagTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("BindingContext.NavToTagCommand", source: root.cv));
             tagTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
             tagLabel.GestureRecognizers.Add(tagTap);
             global::Xamarin.Forms.FormattedString tagText = new global::Xamarin.Forms.FormattedString();
@@ -123,14 +128,14 @@ namespace SelviMex.Views
             global::Xamarin.Forms.Frame advertorialFrame = new global::Xamarin.Forms.Frame();
             // This trigger only sets visibility to true, so the style is expected to keep the
             // marker hidden by default. It shows only when Type equals "advArticle".
-            advertorialFrame.Style = (global::Xamarin.Forms.Style)FindResource("ArticleTeaserAdvertorialFrame");
+            advertorialFrame.Style = (global::Xamarin.Forms.Style)root.FindResource("ArticleTeaserAdvertorialFrame");
             global::Xamarin.Forms.DataTrigger advertorialTrigger = new global::Xamarin.Forms.DataTrigger(typeof(global::Xamarin.Forms.Frame));
             advertorialTrigger.Binding = new global::Xamarin.Forms.Binding("Type");
             advertorialTrigger.Value = "advArticle";
             advertorialTrigger.Setters.Add(new global::Xamarin.Forms.Setter { Property = global::Xamarin.Forms.VisualElement.IsVisibleProperty, Value = true });
             advertorialFrame.Triggers.Add(advertorialTrigger);
             global::Xamarin.Forms.Label advertorialLabel = new global::Xamarin.Forms.Label();
-            advertorialLabel.Style = (global::Xamarin.Forms.Style)FindResource("ArticleTeaserAdvertorialLabel");
+            advertorialLabel.Style = (global::Xamarin.Forms.Style)root.FindResource("ArticleTeaserAdvertorialLabel");
             advertorialLabel.Text = "Anzeige";
             advertorialFrame.Content = advertorialLabel;
             metaLayout.Children.Add(advertorialFrame);
@@ -141,11 +146,11 @@ namespace SelviMex.Views
             global::Xamarin.Forms.TapGestureRecognizer headlineTap = new global::Xamarin.Forms.TapGestureRecognizer();
             // Headline and teaser get their own recognizers with the same command as the image. A
             // tap on the meta row does not open the article, so the tag tap stays separate.
-            headlineTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("BindingContext.NavToDetailCommand", source: cv));
+            headlineTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("BindingContext.NavToDetailCommand", source: root.cv));
             headlineTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
             headlineLayout.GestureRecognizers.Add(headlineTap);
             global::Xamarin.Forms.Label headlineLabel = new global::Xamarin.Forms.Label();
-            headlineLabel.Style = (global::Xamarin.Forms.Style)FindResource("TeaserHeadline");
+            headlineLabel.Style = (global::Xamarin.Forms.Style)root.FindResource("TeaserHeadline");
             headlineLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("TeaserTitle"));
             headlineLayout.Children.Add(headlineLabel);
             cardLayout.Children.Add(headlineLayout);
@@ -153,11 +158,11 @@ namespace SelviMex.Views
             global::Xamarin.Forms.StackLayout teaserLayout = new global::Xamarin.Forms.StackLayout();
             teaserLayout.Padding = new global::Xamarin.Forms.Thickness(20.0, 5.0, 20.0, 5.0);
             global::Xamarin.Forms.TapGestureRecognizer teaserTap = new global::Xamarin.Forms.TapGestureRecognizer();
-            teaserTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("BindingContext.NavToDetailCommand", source: cv));
+            teaserTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandProperty, new global::Xamarin.Forms.Binding("BindingContext.NavToDetailCommand", source: root.cv));
             teaserTap.SetBinding(global::Xamarin.Forms.TapGestureRecognizer.CommandParameterProperty, new global::Xamarin.Forms.Binding("."));
             teaserLayout.GestureRecognizers.Add(teaserTap);
             global::Xamarin.Forms.Label teaserLabel = new global::Xamarin.Forms.Label();
-            teaserLabel.Style = (global::Xamarin.Forms.Style)FindResource("BodyFontLight");
+            teaserLabel.Style = (global::Xamarin.Forms.Style)root.FindResource("BodyFontLight");
             global::Xamarin.Forms.FormattedString teaserText = new global::Xamarin.Forms.FormattedString();
             global::Xamarin.Forms.Span teaserSpan = new global::Xamarin.Forms.Span();
             teaserSpan.SetBinding(global::Xamarin.Forms.Span.TextProperty, new global::Xamarin.Forms.Binding("TruncatedTeaser"));
@@ -171,7 +176,7 @@ namespace SelviMex.Views
             moreSpan.Text = "Mehr Anzeigen...";
             // The span takes its own style so only the suffix looks like a link. The whole teaser
             // block is still the tap target.
-            moreSpan.Style = (global::Xamarin.Forms.Style)FindResource("BodyFontLightLink");
+            moreSpan.Style = (global::Xamarin.Forms.Style)root.FindResource("BodyFontLightLink");
             moreSpan.TextDecorations = global::Xamarin.Forms.TextDecorations.Underline;
             teaserText.Spans.Add(moreSpan);
             teaserLabel.FormattedText = teaserText;
@@ -181,12 +186,14 @@ namespace SelviMex.Views
             cardFrame.Content = cardLayout;
             return cardFrame;
         }
+        }
 
         /// <summary>
         /// Looks up a resource by key, first in the page's dictionary and then in the
         /// application's, so page entries shadow app-wide ones with the same key. Returns null when
         /// neither has the key. The casts at the call sites then yield null, and the style or
         /// source stays unset without an exception.
+        /// A missing colour still throws, since InitializeComponent unboxes the result to Color.
         /// </summary>
         private object FindResource(string key)
         {

@@ -5,13 +5,18 @@ namespace SelviMex.Views
 {
     public partial class HomePage : ContentPage
     {
+        sealed class ArticleSliderTemplateLoader
+        {
+            internal object[] parentValues;
+            internal HomePage root;
+
         /// <summary>
         /// All four layers go into row 0 and column 0 of a single 389-unit row, so they overlap.
         /// Later children draw on top, so the order is image, then darkening overlay, then gallery
         /// badge, then text. Moving the image after the overlay would leave it undimmed and could
         /// hide the text.
         /// </summary>
-        private DataTemplate LoadDataTemplate() => new DataTemplate(
+        internal object LoadDataTemplate() => new DataTemplate(
             () =>
             {
                 Frame frame = new Frame
@@ -31,7 +36,7 @@ namespace SelviMex.Views
                             new RowDefinition() { Height = 389 }
                         },
                         GestureRecognizers = {
-                            CreateTapRecognizer("BindingContext.NavToDetailCommand")
+                            root.CreateTapRecognizer("BindingContext.NavToDetailCommand")
                         },
                         Children =
                         {
@@ -156,7 +161,7 @@ namespace SelviMex.Views
                                                         }
                                                     },
                                                     GestureRecognizers = {
-                                                        CreateTapRecognizer("BindingContext.NavToTagCommand")
+                                                        root.CreateTapRecognizer("BindingContext.NavToTagCommand")
                                                     },
                                                     FormattedText = new FormattedString
                                                     {
@@ -212,7 +217,7 @@ namespace SelviMex.Views
                                         {
                                             Padding = new Thickness(20, 5, 20, 5),
                                             GestureRecognizers = {
-                                                CreateTapRecognizer("BindingContext.NavToDetailCommand")
+                                                root.CreateTapRecognizer("BindingContext.NavToDetailCommand")
                                             },
                                             Children =
                                             {
@@ -243,7 +248,8 @@ namespace SelviMex.Views
                 // The factory runs once for each card the list creates, so each card gets its own
                 // view tree and its own recognizers.
                 return frame;
-            });
+            }).CreateContent();
+        }
 
         /// <summary>
         /// Builds a tap recognizer whose command comes from commandPath, resolved against cv rather

@@ -8,7 +8,12 @@ namespace SelviMex.Views
 	{
 		# region LoadDataTemplate
 
-		private DataTemplate LoadDataTemplate()
+		sealed class SliderItemTemplateLoader
+		{
+			internal object[] parentValues;
+			internal HomePage root;
+
+		internal object LoadDataTemplate()
 		{
 			// The factory runs once for each realised item, so every teaser gets its own view tree
 			// and bindings.
@@ -60,12 +65,12 @@ namespace SelviMex.Views
 				};
 				Grid.SetRow(titleContainer, 0);
 
-				Label advertorialLabel = new Label() {Style = FindStyle("ArticleTeaserAdvertorialLabel")};
+				Label advertorialLabel = new Label() {Style = root.FindStyle("ArticleTeaserAdvertorialLabel")};
 				advertorialLabel.SetBinding(Label.TextProperty, new Binding("Kicker"));
 
 				Frame advertorialFlag = new Frame
 				{
-					Style = FindStyle("ArticleTeaserAdvertorialFrame"),
+					Style = root.FindStyle("ArticleTeaserAdvertorialFrame"),
 					HorizontalOptions = LayoutOptions.Start,
 					Margin = new Thickness(20, 10),
 					Triggers =
@@ -88,7 +93,7 @@ namespace SelviMex.Views
 
 				Label teaserHeadline = new Label()
 				{ 
-					Style = FindStyle("TeaserHeadline"),
+					Style = root.FindStyle("TeaserHeadline"),
 					TextColor = Color.White
 				};
 				teaserHeadline.SetBinding(Label.TextProperty, new Binding("Title"));
@@ -101,7 +106,7 @@ namespace SelviMex.Views
 				TapGestureRecognizer tapGesture = new TapGestureRecognizer();
 				// The item's own BindingContext is the teaser, so the command is looked up on cv's
 				// BindingContext, and "." passes the whole teaser item as the parameter.
-				tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToSliderItemCommand", source: cv));
+				tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.NavToSliderItemCommand", source: root.cv));
 				tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
 
 				StackLayout containerControl = new StackLayout
@@ -121,7 +126,8 @@ namespace SelviMex.Views
 					Content = containerControl
 				};
 				return templateFrame;
-			});
+			}).CreateContent();
+		}
 		}
 
 		/// <summary>

@@ -7,11 +7,16 @@ namespace SelviMex.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomePage : ContentPage
     {
+        sealed class SwipeAdSwipeTemplateLoader
+        {
+            internal object[] parentValues;
+            internal HomePage root;
+
         /// <summary>
         /// Builds the template for one swipe card: a one-row grid holding the picture with the
         /// badge and position marker laid over it, then a coloured footer with headline and text.
         /// </summary>
-        private DataTemplate LoadDataTemplate()
+        internal object LoadDataTemplate()
         {
             // The factory runs once per card, so every view here is new per item; only the
             // bindings with source: vm share state across cards.
@@ -20,7 +25,7 @@ namespace SelviMex.Views
                 var imageRow = new RowDefinition();
                 // The row height and the image height both bind to the same view-model value, so
                 // the picture fills its row exactly and the overlays sit within it.
-                imageRow.SetBinding(RowDefinition.HeightProperty, new Binding("SwipeAdImageHeightRequest", source: vm));
+                imageRow.SetBinding(RowDefinition.HeightProperty, new Binding("SwipeAdImageHeightRequest", source: root.vm));
 
                 var image = new FFImageLoading.Forms.CachedImage()
                 {
@@ -41,8 +46,8 @@ namespace SelviMex.Views
                 // Items bind through their own BindingContext, while vm-sourced bindings ignore
                 // it, so all cards share one width and height.
                 image.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, new Binding("Image.Thumb1170x2532Src"));
-                image.SetBinding(VisualElement.HeightRequestProperty, new Binding("SwipeAdImageHeightRequest", source: vm));
-                image.SetBinding(VisualElement.WidthRequestProperty, new Binding("ImgWidthRequest", source: vm));
+                image.SetBinding(VisualElement.HeightRequestProperty, new Binding("SwipeAdImageHeightRequest", source: root.vm));
+                image.SetBinding(VisualElement.WidthRequestProperty, new Binding("ImgWidthRequest", source: root.vm));
 
                 var badgeLabel = new Label
                 {
@@ -163,7 +168,8 @@ namespace SelviMex.Views
                         }
                     }
                 };
-            });
+            }).CreateContent();
+        }
         }
     }
 }

@@ -1,16 +1,15 @@
 using System;
-using SelviMex.ViewModels.HomeViewModels;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
-using Xamarin.CommunityToolkit.UI.Views;
 
 namespace SelviMex.Views
 {
     public partial class HomePage : ContentPage
     {
-        private sealed class AdvertorialTeaserTemplate
+        private sealed class LinkedSliderItemTemplateLoader
         {
-            internal HomePage Page;
+            internal object[] parentValues;
+            internal HomePage root;
 
             internal object LoadDataTemplate()
             {
@@ -24,10 +23,10 @@ namespace SelviMex.Views
 
                 var container = new StackLayout { Padding = new Thickness(0) };
                 var tap = new TapGestureRecognizer();
-                // The command is resolved through Page.cv's BindingContext, not the card's own
-                // context, because the card's BindingContext is the teaser item; Page must be set
+                // The command is resolved through root.cv's BindingContext, not the card's own
+                // context, because the card's BindingContext is the teaser item; root must be set
                 // before this runs.
-                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenWebCommand", source: Page.cv));
+                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenWebCommand", source: root.cv));
                 // "." passes the whole teaser item as the parameter, so the command receives the
                 // bound item rather than a field of it.
                 tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
@@ -120,7 +119,7 @@ namespace SelviMex.Views
             {
                 // A key on the page overrides the same key in the application resources; if
                 // neither has it, the indexer throws and the cast fails on a non-Style value.
-                if (Page != null && Page.Resources != null && Page.Resources.TryGetValue(key, out var value))
+                if (root != null && root.Resources != null && root.Resources.TryGetValue(key, out var value))
                     return (Style)value;
                 return (Style)Application.Current.Resources[key];
             }

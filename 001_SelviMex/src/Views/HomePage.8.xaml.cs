@@ -1,5 +1,10 @@
+using SelviMex.Models;
 using SelviMex.ViewModels;
+using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
 
 namespace SelviMex.Views
 {
@@ -8,31 +13,17 @@ namespace SelviMex.Views
         public HomePage()
         {
             InitializeComponent();
-            // BindingContext is created by the XAML, so this cast works only after
-            // InitializeComponent; reading it earlier would give null.
-            var viewModel = (ViewModels.HomePageViewModel)this.BindingContext;
-            // Lets the view model scroll the page animated without holding a reference to the
-            // ScrollView.
-            viewModel.ScrollContent = (sender, e) => Scroll.ScrollToAsync(e.ScrollX, e.ScrollY, true);
-            viewModel.GetScroll = () => Scroll.ScrollY;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
 
-            var vm = ((HomePageViewModel)BindingContext);
-            // Paired with the pause in OnDisappearing, so tab animations run only while the page
-            // is shown.
-            vm.ResumeTabAnimationCommand.Execute(null);
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-
-            var vm = ((HomePageViewModel)BindingContext);
-            vm.PauseTabAnimationCommand.Execute(null);
+            // BindingContext is set by the code-built InitializeComponent, so this cast works only after
+            // InitializeComponent; reading it earlier would give null.
+            var vm = ((HomeViewModel)BindingContext);
+            // Logs the home screen's view each time the page is shown.
+            vm.TrackView();
         }
     }
 }

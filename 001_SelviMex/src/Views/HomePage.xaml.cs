@@ -13,6 +13,12 @@ namespace SelviMex.Views
     [Xamarin.Forms.Xaml.XamlFilePath("Views/HomePage.xaml")]
     public partial class HomePage : ContentPage
     {
+        private HomeViewModel vm;
+        private CollectionView cv;
+        private CarouselView sa;
+        private IndicatorView indicatorView;
+        private IndicatorView indicatorView2;
+
         /// <summary>
         /// Builds the page in code; templates and selectors must be registered in Resources before
         /// the views below read them by key, or the casts throw.
@@ -305,13 +311,164 @@ namespace SelviMex.Views
             Content = refreshView;
         }
 
-        private object FindResource(string key)
+        /// <summary>
+        /// Builds one swipe ad with a button: badge and position over a fixed 100-unit row, then
+        /// the coloured footer with headline, text and the button that opens the ad's address.
+        /// </summary>
+        sealed class SwipeAdCtaTemplateLoader
         {
-            // Page resources win; otherwise falls back to application resources, whose indexer
-            // throws when the key is missing there too.
-            if (Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
+            internal object[] parentValues;
+            internal HomePage root;
+
+            internal object LoadDataTemplate()
+            {
+                var badgeLabel = new Label
+                {
+                    Style = (Style) root.FindResource("ArticleTeaserAdvertorialLabel")
+                };
+                badgeLabel.SetBinding(Label.TextProperty, "Badge");
+
+                var badgeFrame = new Frame
+                {
+                    Margin = new Thickness(20, 10, 0, 0),
+                    HorizontalOptions = LayoutOptions.Start,
+                    Style = (Style) root.FindResource("SwipeAdBadgeFrame"),
+                    Triggers =
+                    {
+                        new DataTrigger(typeof(Frame))
+                        {
+                            Binding = new Binding("HasBadge"),
+                            Value = "true",
+                            Setters =
+                            {
+                                new Setter { Property = IsVisibleProperty, Value = true }
+                            }
+                        }
+                    },
+                    Content = badgeLabel
+                };
+
+                var badgeStack = new StackLayout
+                {
+                    Padding = new Thickness(0),
+                    HorizontalOptions = LayoutOptions.Start,
+                    Children =
+                    {
+                        badgeFrame
+                    }
+                };
+                Grid.SetRow(badgeStack, 0);
+                Grid.SetColumn(badgeStack, 0);
+
+                var positionLabel = new Label
+                {
+                    Style = (Style) root.FindResource("ArticleTeaserAdvertorialLabel")
+                };
+                positionLabel.SetBinding(Label.TextProperty, "Position");
+
+                var positionStack = new StackLayout
+                {
+                    Padding = new Thickness(0),
+                    HorizontalOptions = LayoutOptions.End,
+                    Children =
+                    {
+                        new Frame
+                        {
+                            Margin = new Thickness(0, 10, 20, 0),
+                            VerticalOptions = LayoutOptions.End,
+                            Style = (Style) root.FindResource("SwipeAdPositionFrame"),
+                            Content = positionLabel
+                        }
+                    }
+                };
+                Grid.SetRow(positionStack, 0);
+                Grid.SetColumn(positionStack, 1);
+
+                var titleLabel = new Label
+                {
+                    Style = (Style) root.FindResource("SwipeAdHeadline"),
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    Margin = new Thickness(0, 20, 0, 0)
+                };
+                titleLabel.SetBinding(Label.TextProperty, "Title");
+
+                var textLabel = new Label
+                {
+                    Style = (Style) root.FindResource("SwipeAdText"),
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    Margin = new Thickness(0, 20, 0, 0)
+                };
+                textLabel.SetBinding(Label.TextProperty, "Text");
+
+                var button = new Button
+                {
+                    Style = (Style) root.FindResource("BaseButton"),
+                    BackgroundColor = (Color) root.FindResource("SwipeAdSecondaryColor1"),
+                    HorizontalOptions = LayoutOptions.Center,
+                    Margin = new Thickness(0, 20, 0, 0)
+                };
+                button.SetBinding(Button.TextProperty, "ButtonTitle");
+                // The command lives on the page's view model, reached through sa; the ad itself
+                // is the parameter.
+                button.SetBinding(Button.CommandProperty,
+                    new Binding("BindingContext.OpenSwipeAdWebCommand", source: root.sa));
+                button.SetBinding(Button.CommandParameterProperty, ".");
+
+                return new Frame
+                {
+                    BackgroundColor = (Color) root.FindResource("SwipeAdPrimaryColor1"),
+                    Margin = new Thickness(0),
+                    Padding = new Thickness(0),
+                    CornerRadius = 0,
+                    HasShadow = false,
+                    Content = new StackLayout
+                    {
+                        Padding = new Thickness(0),
+                        Children =
+                        {
+                            new Grid
+                            {
+                                Margin = new Thickness(0),
+                                Padding = new Thickness(0),
+                                ColumnSpacing = 0,
+                                RowSpacing = 0,
+                                RowDefinitions =
+                                {
+                                    new RowDefinition { Height = 100 }
+                                },
+                                ColumnDefinitions =
+                                {
+                                    new ColumnDefinition(),
+                                    new ColumnDefinition()
+                                },
+                                Children =
+                                {
+                                    badgeStack,
+                                    positionStack
+                                }
+                            },
+                            new Frame
+                            {
+                                BackgroundColor = (Color) root.FindResource("SwipeAdPrimaryColor1"),
+                                Margin = new Thickness(0),
+                                Padding = new Thickness(0),
+                                CornerRadius = 0,
+                                HasShadow = false,
+                                Content = new StackLayout
+                                {
+                                    Padding = new Thickness(20, 5),
+                                    Children =
+                                    {
+                                        titleLabel,
+                                        textLabel,
+                                        button
+                                    }
+                                }
+                            }
+                        }
+                    }
+                };
+            }
         }
     }
 }

@@ -1,7 +1,5 @@
 using SelviMex.Services;
 using SelviMex.ViewModels;
-using Xamarin.CommunityToolkit.ObjectModel;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using System;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SelviMex.ViewModels;

@@ -1,0 +1,22 @@
+// Stand-in for Xamarin.Essentials' DisplayInfo: a screen's size in pixels and its density.
+namespace Xamarin.Essentials
+{
+    public readonly struct DisplayInfo
+    {
+        public DisplayInfo(double width, double height, double density)
+        {
+            Width = width;
+            Height = height;
+            Density = density;
+        }
+
+        public double Width { get; }
+
+        public double Height { get; }
+
+        /// <summary>
+        /// Pixels per device-independent unit.
+        /// </summary>
+        public double Density { get; }
+    }
+}
