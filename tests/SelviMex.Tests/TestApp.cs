@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using SelviMex.Host;
+using Xamarin.Forms;
+using Xunit;
+
+// The app, its shell and its stores are one per process, as on the phone.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SelviMex.Tests
+{
+    /// <summary>
+    /// Runs tests on the headless host's main thread, on a fresh app data folder for this run.
+    /// </summary>
+    public static class TestApp
+    {
+        [ModuleInitializer]
+        internal static void UseFreshDataFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "selvimex-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+        }
+
+        /// <summary>
+        /// Runs body on the main thread and fails the test on any exception that escaped app code
+        /// meanwhile.
+        /// </summary>
+        public static void Run(Func<Task> body)
+        {
+            HeadlessHost.Start();
+            var errorsBefore = HeadlessHost.Errors.Count;
+            HeadlessHost.Run(body);
+            if (HeadlessHost.Errors.Count > errorsBefore)
+                throw new Exception("App code threw on the main thread.", HeadlessHost.Errors[errorsBefore]);
+        }
+
+        /// <summary>
+        /// The tab shell as the main page (a new one when onboarding still shows), shown at route.
+        /// </summary>
+        public static async Task<Page> Open(string route)
+        {
+            if (!(Application.Current.MainPage is Shell))
+                Application.Current.MainPage = new AppShell();
+            return await HeadlessHost.OpenAsync(route);
+        }
+    }
+}
