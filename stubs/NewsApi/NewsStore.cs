@@ -119,7 +119,12 @@ namespace SelviMex.NewsApi
         public JsonObject GetGallery(int id)
         {
             lock (gate)
-                return Find("Galleries", id);
+            {
+                var gallery = Find("Galleries", id);
+                if (gallery != null)
+                    gallery["Weburl"] = $"{WebBaseUrl}/galerie/{id}";
+                return gallery;
+            }
         }
 
         public JsonObject GetPage(int id)

@@ -26,6 +26,7 @@ namespace SelviMex.Views
             BindingContext = this;
 
             OpenWebCommand = new AsyncCommand<string>(OpenWebUrl);
+            NavToHomeCommand = new AsyncCommand(OnNavToHome);
             InitializeComponent();
         }
 
@@ -46,6 +47,8 @@ namespace SelviMex.Views
         }
 
         public AsyncCommand<string> OpenWebCommand { get; }
+
+        public AsyncCommand NavToHomeCommand { get; }
 
         private IFirebaseAnalyticsService analyticsService = DependencyService.Get<IFirebaseAnalyticsService>();
 
