@@ -37,6 +37,24 @@ namespace SelviMex.Tests
             });
         }
 
+        [Theory]
+        [InlineData("TagPage?TagId=1&TagTitle=Gebrauchtwagen")]
+        [InlineData("SimpleContentPage?id=2697132")]
+        [InlineData("SliderItemPage?id=503")]
+        public void LogoInTheTitleLeadsHome(string route)
+        {
+            TestApp.Run(async () =>
+            {
+                var page = await TestApp.Open(route);
+                var logo = HeadlessHost.Find<TapGestureRecognizer>(Shell.GetTitleView(page), _ => true);
+
+                logo.Command.Execute(logo.CommandParameter);
+                await HeadlessHost.WaitIdleAsync(page);
+
+                Assert.IsType<HomePage>(await HeadlessHost.ShowAsync(Shell.Current));
+            });
+        }
+
         [Fact]
         public void GalleryWrapsBothWaysSharesItsWebLinkAndCloses()
         {
