@@ -213,6 +213,29 @@ namespace SelviMex.Tests
         }
 
         [Fact]
+        public void ImagesFollowThePageWidth()
+        {
+            TestApp.Run(async () =>
+            {
+                var page = (ArticleDetailPage)await TestApp.Open("ArticleDetailPage?id=1002");
+                var header = HeadlessHost.Find<FFImageLoading.Forms.CachedImage>(page, i => !(i is FFImageLoading.Svg.Forms.SvgCachedImage));
+                try
+                {
+                    var wide = new Rectangle(0, 0, 720, 780);
+                    Application.Current.MainPage.Layout(wide);
+                    page.Layout(wide);
+
+                    Assert.Equal(405, page.ImgHeightRequest);
+                    Assert.Equal(405, header.HeightRequest);
+                }
+                finally
+                {
+                    await HeadlessHost.ShowAsync(Shell.Current);
+                }
+            });
+        }
+
+        [Fact]
         public void ArticlePageShownAgainIsNotBuiltTwice()
         {
             TestApp.Run(async () =>

@@ -28,9 +28,7 @@ namespace SelviMex.ViewModels
                 if (value == imgHeightRequest) 
                     return;
                 imgHeightRequest = value;
-                // The raised name differs from the property name, so bindings to ImgHeightRequest
-                // are not notified by this setter.
-                OnPropertyChanged("ImageHeightRequest");
+                OnPropertyChanged(nameof(ImgHeightRequest));
             }
         }
 
@@ -56,8 +54,7 @@ namespace SelviMex.ViewModels
                 if (value == imgWidthRequest) 
                     return;
                 imgWidthRequest = value;
-                // Same as above: raises "ImageWidthRequest", not the property's own name.
-                OnPropertyChanged("ImageWidthRequest");
+                OnPropertyChanged(nameof(ImgWidthRequest));
             }
         }
 

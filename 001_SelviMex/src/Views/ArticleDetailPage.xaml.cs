@@ -91,7 +91,7 @@ namespace SelviMex.Views
                 if (value == imgHeightRequest)
                     return;
                 imgHeightRequest = value;
-                OnPropertyChanged("ImageHeightRequest");
+                OnPropertyChanged(nameof(ImgHeightRequest));
             }
         }
 
