@@ -100,9 +100,7 @@ namespace SelviMex.Tests
                     Assert.StartsWith("event add_to_favorite ", Assert.Single(FirebaseAnalyticsService.Log.Skip(logged)));
                 }
 
-                await TestApp.Open("tab:Favoriten");
-                await Shell.Current.Navigation.PopToRootAsync(false);
-                var page = await HeadlessHost.ShowAsync(Shell.Current);
+                var page = await TestApp.OpenAtRoot("tab:Favoriten");
                 var vm = (StoredFavoritesViewModel)page.BindingContext;
                 var ids = vm.StoredFavorites.Select(f => f.ArticleId).ToList();
                 Assert.True(ids.IndexOf(1011) >= 0 && ids.IndexOf(1011) < ids.IndexOf(1010));

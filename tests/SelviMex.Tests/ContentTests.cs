@@ -23,9 +23,7 @@ namespace SelviMex.Tests
         {
             TestApp.Run(async () =>
             {
-                await TestApp.Open("tab:Einstellungen");
-                await Shell.Current.Navigation.PopToRootAsync(false);
-                var config = await HeadlessHost.ShowAsync(Shell.Current);
+                var config = await TestApp.OpenAtRoot("tab:Einstellungen");
                 ((IButtonController)HeadlessHost.Find<Button>(config, b => b.Text == button)).SendClicked();
 
                 var page = await HeadlessHost.ShowAsync(Shell.Current);

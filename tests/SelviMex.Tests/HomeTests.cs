@@ -235,12 +235,7 @@ namespace SelviMex.Tests
         /// <summary>
         /// Back to the home page as the app's logo tap does it.
         /// </summary>
-        static async Task<Page> BackHome()
-        {
-            await TestApp.Open("//NewsTab/HomePage");
-            await Shell.Current.Navigation.PopToRootAsync();
-            return await HeadlessHost.ShowAsync(Shell.Current);
-        }
+        static Task<Page> BackHome() => TestApp.OpenAtRoot("//NewsTab/HomePage");
 
         static void Tap(Element root, ICommand command, object item)
         {

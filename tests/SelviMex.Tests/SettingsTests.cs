@@ -21,7 +21,7 @@ namespace SelviMex.Tests
         {
             TestApp.Run(async () =>
             {
-                var page = await OpenSettings();
+                var page = await TestApp.OpenAtRoot("tab:Einstellungen");
                 var header = HeadlessHost.Find<TapGestureRecognizer>(page, t => (t.Parent as Label)?.Text == "Benachrichtigungen");
                 header.Command.Execute(header.CommandParameter);
                 await HeadlessHost.WaitIdleAsync(page);
@@ -52,7 +52,7 @@ namespace SelviMex.Tests
         {
             TestApp.Run(async () =>
             {
-                var page = await OpenSettings();
+                var page = await TestApp.OpenAtRoot("tab:Einstellungen");
                 int composed = Email.Composed.Count;
                 ((IButtonController)HeadlessHost.Find<Button>(page, b => b.Text == "Kontakt")).SendClicked();
                 await HeadlessHost.WaitIdleAsync(page);
@@ -82,16 +82,6 @@ namespace SelviMex.Tests
                 FirebaseTopicsService.RemoveFirebaseTopic("t-article-other");
                 return System.Threading.Tasks.Task.CompletedTask;
             });
-        }
-
-        /// <summary>
-        /// The settings tab at its root, as a page another test opened there is popped first.
-        /// </summary>
-        static async System.Threading.Tasks.Task<Page> OpenSettings()
-        {
-            await TestApp.Open("tab:Einstellungen");
-            await Shell.Current.Navigation.PopToRootAsync(false);
-            return await HeadlessHost.ShowAsync(Shell.Current);
         }
 
         static Switch TopicSwitch(Element page, string label) =>

@@ -46,5 +46,16 @@ namespace SelviMex.Tests
                 Application.Current.MainPage = new AppShell();
             return await HeadlessHost.OpenAsync(route);
         }
+
+        /// <summary>
+        /// The tab at route shown at its root, as a page another test pushed there is popped
+        /// first.
+        /// </summary>
+        public static async Task<Page> OpenAtRoot(string route)
+        {
+            await Open(route);
+            await Shell.Current.Navigation.PopToRootAsync(false);
+            return await HeadlessHost.ShowAsync(Shell.Current);
+        }
     }
 }
