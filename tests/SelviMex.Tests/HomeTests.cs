@@ -136,6 +136,25 @@ namespace SelviMex.Tests
         }
 
         [Fact]
+        public void ParagraphSelectorPicksTemplateByTypeAndTextForOthers()
+        {
+            var selector = new ArticleParagraphDataTemplateSelector
+            {
+                ParaTextTemplate = new DataTemplate(), ParaImageTemplate = new DataTemplate(),
+                ParaColoredBoxTemplate = new DataTemplate(), ParaHTMLTemplate = new DataTemplate(),
+                ParaVideoTemplate = new DataTemplate(), ParaGalleryTemplate = new DataTemplate(),
+            };
+            DataTemplate For(string type) => selector.SelectTemplate(new ArticleParagraph { Type = type }, null);
+            Assert.Same(selector.ParaImageTemplate, For("block_image"));
+            Assert.Same(selector.ParaColoredBoxTemplate, For("block_colored_box"));
+            Assert.Same(selector.ParaHTMLTemplate, For("block_html"));
+            Assert.Same(selector.ParaVideoTemplate, For("block_video"));
+            Assert.Same(selector.ParaGalleryTemplate, For("block_gallery"));
+            foreach (var type in new[] { "block_heading", "block_text", "block_quote", null })
+                Assert.Same(selector.ParaTextTemplate, For(type));
+        }
+
+        [Fact]
         public void AltHomepageFillsCarouselAndList()
         {
             TestApp.Run(async () =>
