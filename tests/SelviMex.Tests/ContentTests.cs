@@ -39,6 +39,7 @@ namespace SelviMex.Tests
         [InlineData("TagPage?TagId=1&TagTitle=Gebrauchtwagen")]
         [InlineData("SimpleContentPage?id=2697132")]
         [InlineData("SliderItemPage?id=503")]
+        [InlineData("//NewsTab/HomePage")]
         public void LogoInTheTitleLeadsHome(string route)
         {
             TestApp.Run(async () =>
@@ -85,6 +86,30 @@ namespace SelviMex.Tests
                     // Closed even on failure: the modal gallery would cover every later screen.
                     Click("IconCloseWhite");
                     Assert.IsNotType<GalleryDetailPage>(await HeadlessHost.ShowAsync(Shell.Current));
+                }
+            });
+        }
+
+        [Fact]
+        public void GalleryOfAnUnknownIdStaysEmptyAndSharesNothing()
+        {
+            TestApp.Run(async () =>
+            {
+                var page = (GalleryDetailPage)await TestApp.Open("GalleryDetailPage?id=799");
+                void Click(string icon) => ((IButtonController)HeadlessHost.Find<ImageButton>(
+                    page, b => b.Source == Application.Current.Resources[icon])).SendClicked();
+                try
+                {
+                    Assert.Null(page.Gallery);
+                    var shared = Share.Requested.Count;
+                    Click("IconShareWhite");
+                    await HeadlessHost.WaitIdleAsync(page);
+                    Assert.Equal(shared, Share.Requested.Count);
+                }
+                finally
+                {
+                    Click("IconCloseWhite");
+                    await HeadlessHost.ShowAsync(Shell.Current);
                 }
             });
         }

@@ -61,6 +61,27 @@ namespace SelviMex.Tests
                 HeadlessHost.Find<RefreshView>(page, _ => true).Command.Execute(null);
                 await HeadlessHost.WaitIdleAsync(page);
                 AssertFirstBatch(vm);
+
+                // The sponsored articles start over with the list, each queued once.
+                HeadlessHost.Find<CollectionView>(page, _ => true).SendRemainingItemsThresholdReached();
+                await HeadlessHost.WaitIdleAsync(page);
+                Assert.Equal(new[] { 1004, 1005, 1006, 1901 }.Concat(Enumerable.Range(1007, 6)), vm.ArticlesToDisplay.Select(a => a.Id));
+            });
+        }
+
+        [Fact]
+        public void HomeFeedLeftEmptyOfflineLoadsOnRefresh()
+        {
+            TestApp.Run(async () =>
+            {
+                Page page = null;
+                await TestApp.Offline(async () => page = await HeadlessHost.ShowAsync(new HomePage()));
+                var vm = (HomeViewModel)page.BindingContext;
+                Assert.Empty(vm.ArticlesToDisplay);
+
+                HeadlessHost.Find<RefreshView>(page, _ => true).Command.Execute(null);
+                await HeadlessHost.WaitIdleAsync(page);
+                AssertFirstBatch(vm);
             });
         }
 
@@ -166,6 +187,7 @@ namespace SelviMex.Tests
                 var screen = HeadlessHost.Render(page);
                 Assert.Contains(Slide(vm, 501).Title, screen);
                 Assert.Contains(Article(vm, 1006).Title, screen);
+                Assert.Same(vm.NavToHomeCommand, HeadlessHost.Find<TapGestureRecognizer>(Shell.GetTitleView(page), _ => true).Command);
             });
         }
 

@@ -89,6 +89,46 @@ namespace SelviMex.Tests
             });
         }
 
+        [Fact]
+        public void NewSearchWhileMoreHitsLoadShowsOnlyTheNewQuery()
+        {
+            TestApp.Run(async () =>
+            {
+                var page = await TestApp.Open("tab:Suche");
+                await Search(page, "Händler");
+                HeadlessHost.Find<CollectionView>(page, _ => true).SendRemainingItemsThresholdReached();
+                await Search(page, "Wasserstoff");
+                Assert.Equal(new[] { 1022 }, Ids(page));
+            });
+        }
+
+        [Fact]
+        public void ListsLeftEmptyOfflineLoadOnceBackOnline()
+        {
+            TestApp.Run(async () =>
+            {
+                Application.Current.MainPage = new AppShell();
+                Page rubric = null, tag = null, search = null;
+                await TestApp.Offline(async () =>
+                {
+                    rubric = await TestApp.Open("tab:AUTOHANDEL");
+                    tag = await TestApp.Open("TagPage?TagId=5&TagTitle=Elektromobilität");
+                    search = await TestApp.Open("tab:Suche");
+                    await Search(search, "Händler");
+                });
+                Assert.Empty(Ids(rubric));
+                Assert.Empty(Ids(tag));
+                Assert.Empty(Ids(search));
+
+                await Refresh(rubric);
+                Assert.Equal(10, Ids(rubric).Count);
+                await Refresh(tag);
+                Assert.Equal(10, Ids(tag).Count);
+                await Search(search, "Händler");
+                Assert.Equal(20, Ids(search).Count);
+            });
+        }
+
         /// <summary>
         /// A short list asks past its end and gets an empty batch: the list stays whole and
         /// the app keeps working.

@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Linq;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
 using SelviMex.Host;
+using SelviMex.NewsApi;
 using Xamarin.Forms;
 using Xunit;
 
@@ -16,12 +19,42 @@ namespace SelviMex.Tests
     /// </summary>
     public static class TestApp
     {
+        private static WebApplication server;
+
         [ModuleInitializer]
         internal static void UseFreshDataFolder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "selvimex-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+        }
+
+        /// <summary>
+        /// The news server is started here rather than by the host, so that Offline can stop it.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void StartNewsServer()
+        {
+            server = NewsServer.Start("http://127.0.0.1:0");
+            Environment.SetEnvironmentVariable("SELVIMEX_API_URL", server.Urls.First().TrimEnd('/') + "/");
+        }
+
+        /// <summary>
+        /// Runs body with the news server stopped, as on a phone without network, and starts it
+        /// again at the same address afterwards, with its data as at first.
+        /// </summary>
+        public static async Task Offline(Func<Task> body)
+        {
+            var url = server.Urls.First();
+            await server.StopAsync();
+            try
+            {
+                await body();
+            }
+            finally
+            {
+                server = NewsServer.Start(url);
+            }
         }
 
         /// <summary>

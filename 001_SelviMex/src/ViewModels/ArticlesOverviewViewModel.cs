@@ -88,13 +88,31 @@ namespace SelviMex.ViewModels
                 return;
             }
             IsBusy = true;
-            // An exception here leaves IsBusy true, which blocks every later load.
-            var articles = await RestApiArticleService.GetArticlesFromRubric(ArticleRubric.Id, currentArticleIndex);
-            ArticlesToDisplay.AddRange(articles, System.Collections.Specialized.NotifyCollectionChangedAction.Add);
-            // Advances by batchSize even when fewer articles came back; with batchSize 10, offsets
-            // run 0, 10, 20.
-            currentArticleIndex += batchSize;
-            IsBusy = false;
+            try
+            {
+                int offset;
+                IEnumerable<Article> articles;
+                // A refresh while the batch loads resets the offset and is dropped as busy, so the
+                // batch is fetched again from the new offset.
+                do
+                {
+                    offset = currentArticleIndex;
+                    articles = await RestApiArticleService.GetArticlesFromRubric(ArticleRubric.Id, offset);
+                } while (offset != currentArticleIndex);
+                ArticlesToDisplay.AddRange(articles, System.Collections.Specialized.NotifyCollectionChangedAction.Add);
+                // Advances by batchSize even when fewer articles came back; with batchSize 10, offsets
+                // run 0, 10, 20.
+                currentArticleIndex += batchSize;
+            }
+            catch (Exception)
+            {
+                // A failed load leaves the list as it was; a later load or refresh tries again.
+                Console.WriteLine("Failed to load articles.");
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         private async Task ExecuteRefreshCommand()

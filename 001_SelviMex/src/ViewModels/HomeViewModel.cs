@@ -37,6 +37,7 @@ namespace SelviMex.ViewModels
         public AsyncCommand<SwipeAdItem> OpenSwipeAdWebCommand { get; }
         public AsyncCommand<Object> CurrentSlideChangedCommand { get; }
         public AsyncCommand<Object> CurrentSwipeAdSlideChangedCommand { get; }
+        public AsyncCommand NavToHomeCommand { get; }
         private int carouselHeightRequest;
         
         private int swipeAdImageHeightRequest;
@@ -89,6 +90,7 @@ namespace SelviMex.ViewModels
             NavToTagCommand = new AsyncCommand<Article>(OnNavToTag);
             OpenWebCommand = new AsyncCommand<SliderItem>(OpenWebUrl);
             OpenSwipeAdWebCommand = new AsyncCommand<SwipeAdItem>(OpenWebUrl);
+            NavToHomeCommand = new AsyncCommand(OnNavToHome);
             Title = "News";
             ArticlesTopToDisplay = new ObservableRangeCollection<Article>();
             ArticlesToDisplay = new ObservableRangeCollection<Article>();
@@ -100,8 +102,8 @@ namespace SelviMex.ViewModels
             SwipeAdImageHeightRequest = getSwipeAdImageHeight();
             
             
-            // Fire-and-forget first load; any exception from it surfaces through the async void
-            // Init and not through a command.
+            // Fire-and-forget first load; LoadMoreAsync catches its own failures, so none escapes
+            // the async void Init.
             Init();
         }
 
@@ -152,77 +154,94 @@ namespace SelviMex.ViewModels
 
         /// <summary>
         /// IsBusy guards against overlapping loads, for example the list asking for more while a
-        /// refresh runs; a second call while busy is dropped, not queued. If a service call throws,
-        /// IsBusy stays true and every later load is skipped.
+        /// refresh runs; a second call while busy is dropped, not queued. A failed load is written
+        /// to the console and IsBusy is reset, so a later load or refresh tries again.
         /// </summary>
         async Task LoadMoreAsync()
         {
             if (IsBusy)
                 return;
             IsBusy = true;
-            
-            var newArticles = await RestApiArticleService.GetArticles(currentArticleIndex);
-
-            // The first batch is split up: article 0 leads the carousel ahead of the slider items,
-            // articles 1 and 2 go to the top list and the rest from 3 onwards go to the main list.
-            // With a batch of 6 that is 1 + 2 + 3.
-            if (currentArticleIndex == 0)
+            try
             {
-                  var newSliderItems = await RestApiArticleService.GetSliderItems();
-                  var swipeAdItems = await RestApiArticleService.GetSwipeAdItems();
-                  CarouselArticlesToDisplay.AddRange(newArticles.Take(1));
-                  CarouselArticlesToDisplay.AddRange(newSliderItems);
-                  
-                  // ShowSwipeAd is only ever switched on here; a refresh that returns no ads
-                  // leaves it at its earlier value.
-                  if(swipeAdItems.Any())
-                  {
-                    ShowSwipeAd = true;
-                    SwipeAdItemsToDisplay.AddRange(swipeAdItems);
-                  }
-            }
-
-            
-            if (currentArticleIndex == 0)
-            {
-                ArticlesTopToDisplay.AddRange(newArticles.Skip(1).Take(2));
-                var advertorialArticles = await RestApiArticleService.GetAdvertorialArticles();
-                advertorialArticle.AddRange(advertorialArticles);
-                
-                ArticlesToDisplay.AddRange(newArticles.Skip(3));
-            }
-            else
-            {
-                // Every batch after the first starts with one sponsored article when any remain,
-                // so the list gains up to batchSize + 1 items per load.
-                if (advertorialArticle.Count > 0)
+                int offset;
+                IEnumerable<Article> newArticles;
+                // A refresh while the batch loads resets the offset and is dropped as busy, so the
+                // batch is fetched again from the new offset.
+                do
                 {
-                    var advert = advertorialArticle.First();
-                    ArticlesToDisplay.Add(advert);
-                    
-                    IDictionary<string,string> value= new Dictionary<string,string>();
-                    value.Add("article_name", advert.TeaserTitle);
-                    analyticsService.LogEvent("advertorial_loaded",value);
-                    
-                    // Removed only after logging, so each sponsored article is logged once, when
-                    // it is inserted.
-                    advertorialArticle.RemoveAt(0);
+                    offset = currentArticleIndex;
+                    newArticles = await RestApiArticleService.GetArticles(offset);
+                } while (offset != currentArticleIndex);
+
+                // The first batch is split up: article 0 leads the carousel ahead of the slider items,
+                // articles 1 and 2 go to the top list and the rest from 3 onwards go to the main list.
+                // With a batch of 6 that is 1 + 2 + 3.
+                if (currentArticleIndex == 0)
+                {
+                      var newSliderItems = await RestApiArticleService.GetSliderItems();
+                      var swipeAdItems = await RestApiArticleService.GetSwipeAdItems();
+                      CarouselArticlesToDisplay.AddRange(newArticles.Take(1));
+                      CarouselArticlesToDisplay.AddRange(newSliderItems);
+                  
+                      // ShowSwipeAd is only ever switched on here; a refresh that returns no ads
+                      // leaves it at its earlier value.
+                      if(swipeAdItems.Any())
+                      {
+                        ShowSwipeAd = true;
+                        SwipeAdItemsToDisplay.AddRange(swipeAdItems);
+                      }
                 }
-                ArticlesToDisplay.AddRange(newArticles);
+
+            
+                if (currentArticleIndex == 0)
+                {
+                    ArticlesTopToDisplay.AddRange(newArticles.Skip(1).Take(2));
+                    var advertorialArticles = await RestApiArticleService.GetAdvertorialArticles();
+                    advertorialArticle.AddRange(advertorialArticles);
+                
+                    ArticlesToDisplay.AddRange(newArticles.Skip(3));
+                }
+                else
+                {
+                    // Every batch after the first starts with one sponsored article when any remain,
+                    // so the list gains up to batchSize + 1 items per load.
+                    if (advertorialArticle.Count > 0)
+                    {
+                        var advert = advertorialArticle.First();
+                        ArticlesToDisplay.Add(advert);
+                    
+                        IDictionary<string,string> value= new Dictionary<string,string>();
+                        value.Add("article_name", advert.TeaserTitle);
+                        analyticsService.LogEvent("advertorial_loaded",value);
+                    
+                        // Removed only after logging, so each sponsored article is logged once, when
+                        // it is inserted.
+                        advertorialArticle.RemoveAt(0);
+                    }
+                    ArticlesToDisplay.AddRange(newArticles);
+                }
+
+                currentArticleIndex += batchSize;
             }
-
-            currentArticleIndex += batchSize;
-
-            IsBusy = false;
+            catch (Exception)
+            {
+                Console.WriteLine("Failed to load articles.");
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         /// <summary>
         /// The collections are cleared and the offset reset before loading, so that LoadMoreAsync
-        /// takes its first-batch path and refills the carousel and top list. The sponsored queue is
-        /// not cleared, so whatever it holds still carries over.
+        /// takes its first-batch path and refills the carousel, the top list and the sponsored
+        /// queue.
         /// </summary>
         private async Task ExecuteRefreshCommand()
         {
+            advertorialArticle.Clear();
             ArticlesToDisplay.Clear();
             ArticlesTopToDisplay.Clear();
             CarouselArticlesToDisplay.Clear();

@@ -88,21 +88,41 @@ namespace SelviMex.ViewModels
             // twice.
             if (IsBusy) return;
             IsBusy = true;
-            IEnumerable<Article> items = await RestApiArticleService.GetSearchArticles(currentArticleIndex, QueryString);
-            if (items != null)
+            try
             {
-                SearchResults.AddRange(items);
-                // The offset advances by 20 per batch regardless of how many items came back, e.g.
-                // 0, 20, 40.
-                currentArticleIndex += batchSize;
+                int offset;
+                string query;
+                IEnumerable<Article> items;
+                // A new search while the batch loads resets query and offset and is dropped as
+                // busy, so the batch is fetched again for them.
+                do
+                {
+                    offset = currentArticleIndex;
+                    query = QueryString;
+                    items = await RestApiArticleService.GetSearchArticles(offset, query);
+                } while (offset != currentArticleIndex || query != QueryString);
+                if (items != null)
+                {
+                    SearchResults.AddRange(items);
+                    // The offset advances by 20 per batch regardless of how many items came back, e.g.
+                    // 0, 20, 40.
+                    currentArticleIndex += batchSize;
+                }
+                else
+                {
+                    // Only a null result ends paging; an empty list keeps advancing the offset.
+                    noMoreSearchResults = true;
+                }
             }
-            else
+            catch (Exception)
             {
-                // Only a null result ends paging; an empty list keeps advancing the offset.
-                noMoreSearchResults = true;
+                // A failed search leaves the results as they were; searching again tries again.
+                Console.WriteLine("Failed to load search results.");
             }
-
-            IsBusy = false;
+            finally
+            {
+                IsBusy = false;
+            }
         }
     }
 }

@@ -79,13 +79,31 @@ namespace SelviMex.ViewModels
 
             IsBusy = true;
 
-            IEnumerable<Article> items =
-                await RestApiArticleService.GetArticlesFromTag(Tag.Id, currentArticleIndex);
-            // Unlike search, there is no end-of-results flag; each call requests the next offset
-            // even after an empty batch.
-            ArticlesToDisplay.AddRange(items);
-            currentArticleIndex += batchSize; 
-            IsBusy = false;
+            try
+            {
+                int offset;
+                IEnumerable<Article> items;
+                // A refresh while the batch loads resets the offset and is dropped as busy, so the
+                // batch is fetched again from the new offset.
+                do
+                {
+                    offset = currentArticleIndex;
+                    items = await RestApiArticleService.GetArticlesFromTag(Tag.Id, offset);
+                } while (offset != currentArticleIndex);
+                // Unlike search, there is no end-of-results flag; each call requests the next offset
+                // even after an empty batch.
+                ArticlesToDisplay.AddRange(items);
+                currentArticleIndex += batchSize; 
+            }
+            catch (Exception)
+            {
+                // A failed load leaves the list as it was; a later load or refresh tries again.
+                Console.WriteLine("Failed to load articles.");
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
         
         /// <summary>

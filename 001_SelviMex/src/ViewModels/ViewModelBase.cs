@@ -69,9 +69,8 @@ namespace SelviMex.ViewModels
         {
             if (article == null)
                 return;
-            // The tag title is put into the query unencoded; characters like '&' would split the
-            // query.
-            await Shell.Current.GoToAsync($"TagPage?TagId={article.TagId}&TagTitle={article.TagTitle}");
+            // The tag title is encoded, so characters like '&' stay in it; Shell decodes it.
+            await Shell.Current.GoToAsync($"TagPage?TagId={article.TagId}&TagTitle={System.Net.WebUtility.UrlEncode(article.TagTitle)}");
         }
 
         protected async Task OnNavToSimpleContent(string id)

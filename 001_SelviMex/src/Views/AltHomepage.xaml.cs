@@ -89,7 +89,7 @@ namespace SelviMex.Views {
             logoImage.WidthRequest = 100.0;
             logoImage.HeightRequest = 23.0;
             logoImage.BitmapOptimizations = true;
-            logoTap.SetBinding(TapGestureRecognizer.CommandProperty, "BindingContext.NavToHomeCommand");
+            logoTap.SetBinding(TapGestureRecognizer.CommandProperty, "NavToHomeCommand");
             logoImage.GestureRecognizers.Add(logoTap);
             titleLayout.Children.Add(logoImage);
             Shell.SetTitleView(this, titleLayout);

@@ -58,7 +58,7 @@ namespace SelviMex.Views
                     {
                         Text = txt.Html,
                         Margin = new Thickness(20, 0),
-                        FontFamily = "{StaticResource RobotoLight}",
+                        FontFamily = "RobotoLight",
                         FontSize = 14,
                         LineHeight = 1.3,
                         Padding = new Thickness(0),
@@ -127,7 +127,7 @@ namespace SelviMex.Views
                         // The head sets the viewport to the device width with zoom locked and
                         // keeps images within the view's width, so the embedded HTML fits the
                         // fixed-size view.
-                        var htmlContent = "<header>   <meta name='viewport' content='width=device-width, initial-scale=1.0, maximum-scale=1.0, minimum-scale=1.0, user-scalable=no'><style>*, ::after, ::before { box-sizing: border-box;}img{max-width:100%}.embed-responsive::before {display: block;content: \"\";}.embed-responsive {position: relative;display: block;width:100%;padding: 0;overflow: hidden;background-color: red;}.embed-responsive-16by9::before { padding-top: 56.25 %;}</style></header>" + paragraph.TextHtml;
+                        var htmlContent = "<header>   <meta name='viewport' content='width=device-width, initial-scale=1.0, maximum-scale=1.0, minimum-scale=1.0, user-scalable=no'><style>*, ::after, ::before { box-sizing: border-box;}img{max-width:100%}.embed-responsive::before {display: block;content: \"\";}.embed-responsive {position: relative;display: block;width:100%;padding: 0;overflow: hidden;background-color: red;}.embed-responsive-16by9::before { padding-top: 56.25%;}</style></header>" + paragraph.TextHtml;
 
                         htmlSource.Html = htmlContent;
 
@@ -214,7 +214,7 @@ namespace SelviMex.Views
                                 {
                                     Text = text.Html,
                                     Margin = new Thickness(20, 0, 20, 5),
-                                    FontFamily = "{StaticResource RobotoLight}",
+                                    FontFamily = "RobotoLight",
                                     FontSize = 14,
                                     LineHeight = 1.3,
                                     TextColor = Color.White,
@@ -282,7 +282,7 @@ namespace SelviMex.Views
                             {
                                 Text = text.Html,
                                 Margin = new Thickness(20, 0),
-                                FontFamily = "{StaticResource RobotoLight}",
+                                FontFamily = "RobotoLight",
                                 FontSize = 14,
                                 LineHeight = 1.3,
                                 Padding = new Thickness(0),
@@ -317,7 +317,7 @@ namespace SelviMex.Views
                             {
                                 Text = text.Html,
                                 Margin = new Thickness(20, 0),
-                                FontFamily = "{StaticResource RobotoLight}",
+                                FontFamily = "RobotoLight",
                                 FontSize = 14,
                                 LineHeight = 1.3,
                                 Padding = new Thickness(0),
@@ -508,8 +508,8 @@ namespace SelviMex.Views
             if (article == null)
                 return;
 
-            // TagTitle is inserted into the query as it is, without escaping.
-            await Shell.Current.GoToAsync($"{nameof(TagPage)}?TagId={article.TagId}&TagTitle={article.TagTitle}");
+            // TagTitle is encoded, so characters like '&' stay in it; Shell decodes it.
+            await Shell.Current.GoToAsync($"{nameof(TagPage)}?TagId={article.TagId}&TagTitle={System.Net.WebUtility.UrlEncode(article.TagTitle)}");
         }
 
 

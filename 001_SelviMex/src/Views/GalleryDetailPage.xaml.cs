@@ -90,8 +90,18 @@ namespace SelviMex.Views
             int.TryParse(GalleryId, out int id);
 
             // Runs on every appearance, so returning to the page reloads the gallery; an
-            // unparsable id leaves id at 0 and that is what gets requested.
-            Gallery = await RestApiArticleService.GetGallery(id);
+            // unparsable id leaves id at 0 and that is what gets requested. A failed request or an
+            // unknown id leaves the page empty.
+            try
+            {
+                Gallery = await RestApiArticleService.GetGallery(id);
+            }
+            catch (Exception)
+            {
+                Console.WriteLine("Failed to load gallery.");
+            }
+            if (Gallery == null)
+                return;
 
             DependencyService.Get<IFirebaseAnalyticsService>()?.LogScreenView(Gallery.Title, "GalleryDetail");
 
@@ -109,6 +119,10 @@ namespace SelviMex.Views
 
         public async void Share_Button_Clicked(System.Object sender, System.EventArgs e)
         {
+            // Nothing to share until the gallery has loaded.
+            if (Gallery == null)
+                return;
+
             var request = new ShareTextRequest
             {
                 Uri = Gallery.Weburl,

@@ -109,7 +109,7 @@ namespace SelviMex.Views
             BindingContext = vm;
 
             var logoTapGesture = new TapGestureRecognizer();
-            logoTapGesture.SetBinding(TapGestureRecognizer.CommandProperty, "BindingContext.NavToHomeCommand");
+            logoTapGesture.SetBinding(TapGestureRecognizer.CommandProperty, "NavToHomeCommand");
 
             Shell.SetTitleView(this, new StackLayout
             {

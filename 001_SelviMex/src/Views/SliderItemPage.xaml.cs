@@ -132,7 +132,7 @@ namespace SelviMex.Views
                         "background-color: red;" +
                         "}" +
                         ".embed-responsive-16by9::before {" +
-                        " padding-top: 56.25 %;" +
+                        " padding-top: 56.25%;" +
                         "}" +
                         "</style>" +
                         "</header>";
@@ -215,7 +215,7 @@ namespace SelviMex.Views
                                 {
                                     Text = htmlText.Html,
                                     Margin = new Thickness(20, 0, 20, 5),
-                                    FontFamily = "{StaticResource RobotoLight}",
+                                    FontFamily = "RobotoLight",
                                     FontSize = 14,
                                     LineHeight = 1.3,
                                     TextColor = Color.White,
@@ -273,7 +273,7 @@ namespace SelviMex.Views
                         {
                             // On Android each paragraph gets 15 extra bottom margin. Other
                             // platforms get only the 20 side margins.
-                            stack.Children.Add(new LabelHtml.Forms.Plugin.Abstractions.HtmlLabel() { Text = htmlText.Html, FontFamily = "{StaticResource RobotoLight}", FontSize = 14, LineHeight = 1.3, Padding  = new Thickness(0), TextType = TextType.Html, Margin = (Device.RuntimePlatform=="Android")? new Thickness(20, 0, 20, 15): new Thickness(20, 0)  });                            
+                            stack.Children.Add(new LabelHtml.Forms.Plugin.Abstractions.HtmlLabel() { Text = htmlText.Html, FontFamily = "RobotoLight", FontSize = 14, LineHeight = 1.3, Padding  = new Thickness(0), TextType = TextType.Html, Margin = (Device.RuntimePlatform=="Android")? new Thickness(20, 0, 20, 15): new Thickness(20, 0)  });                            
                         }
                     }
                 }                                              
