@@ -61,21 +61,19 @@ namespace SelviMex.Tests
             {
                 var page = (GalleryDetailPage)await TestApp.Open("GalleryDetailPage?id=701");
                 var carousel = HeadlessHost.Find<CarouselView>(page, _ => true);
-                void Click(string icon) => ((IButtonController)HeadlessHost.Find<ImageButton>(
-                    page, b => b.Source == Application.Current.Resources[icon])).SendClicked();
                 try
                 {
                     Assert.Equal(5, page.Gallery.GalleryElements.Count);
                     foreach (var expected in new[] { 1, 2, 3, 4, 0 })
                     {
-                        Click("IconGalleryRight");
+                        Click(page, "IconGalleryRight");
                         Assert.Equal(expected, carousel.Position);
                     }
-                    Click("IconGalleryLeft");
+                    Click(page, "IconGalleryLeft");
                     Assert.Equal(4, carousel.Position);
 
                     var shared = Share.Requested.Count;
-                    Click("IconShareWhite");
+                    Click(page, "IconShareWhite");
                     await HeadlessHost.WaitIdleAsync(page);
                     var request = Share.Requested.Skip(shared).Single();
                     Assert.StartsWith("https://", request.Uri);
@@ -84,7 +82,7 @@ namespace SelviMex.Tests
                 finally
                 {
                     // Closed even on failure: the modal gallery would cover every later screen.
-                    Click("IconCloseWhite");
+                    Click(page, "IconCloseWhite");
                     Assert.IsNotType<GalleryDetailPage>(await HeadlessHost.ShowAsync(Shell.Current));
                 }
             });
@@ -96,23 +94,27 @@ namespace SelviMex.Tests
             TestApp.Run(async () =>
             {
                 var page = (GalleryDetailPage)await TestApp.Open("GalleryDetailPage?id=799");
-                void Click(string icon) => ((IButtonController)HeadlessHost.Find<ImageButton>(
-                    page, b => b.Source == Application.Current.Resources[icon])).SendClicked();
                 try
                 {
                     Assert.Null(page.Gallery);
                     var shared = Share.Requested.Count;
-                    Click("IconShareWhite");
+                    Click(page, "IconShareWhite");
                     await HeadlessHost.WaitIdleAsync(page);
                     Assert.Equal(shared, Share.Requested.Count);
                 }
                 finally
                 {
-                    Click("IconCloseWhite");
+                    Click(page, "IconCloseWhite");
                     await HeadlessHost.ShowAsync(Shell.Current);
                 }
             });
         }
+
+        /// <summary>
+        /// Clicks the gallery's image button that shows the App.xaml icon of that key.
+        /// </summary>
+        static void Click(Page page, string icon) => ((IButtonController)HeadlessHost.Find<ImageButton>(
+            page, b => b.Source == Application.Current.Resources[icon])).SendClicked();
 
         [Fact]
         public void SliderItemPageBuildsABlockPerParagraphAndOpensADownload()
