@@ -7,7 +7,7 @@ namespace SelviMex.Views {
 
     public partial class AltHomepage : global::Xamarin.Forms.ContentPage {
 
-        sealed class b {
+        sealed class ArticleSliderTemplateLoader {
             internal object[] parentValues;
             internal AltHomepage root;
 

@@ -13,7 +13,7 @@ namespace SelviMex.Views
 {
     public partial class AltHomepage : ContentPage
     {
-        sealed class c
+        sealed class SliderItemTemplateLoader
         {
             internal object[] parentValues;
             internal AltHomepage root;

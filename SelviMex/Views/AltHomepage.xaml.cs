@@ -49,7 +49,7 @@ namespace SelviMex.Views {
             indicatorView = carouselIndicatorView;
             this.Resources = pageResources;
 
-            var articleSliderLoader = new AltHomepage.b() {
+            var articleSliderLoader = new AltHomepage.ArticleSliderTemplateLoader() {
                 root = this
             };
             var articleSliderTemplate = new DataTemplate(articleSliderLoader.LoadDataTemplate);
@@ -60,7 +60,7 @@ namespace SelviMex.Views {
             };
             pageResources.Add("ArticleSliderTemplate", articleSliderTemplate);
 
-            var sliderItemLoader = new AltHomepage.c() {
+            var sliderItemLoader = new AltHomepage.SliderItemTemplateLoader() {
                 root = this
             };
             var sliderItemTemplate = new DataTemplate(sliderItemLoader.LoadDataTemplate);
@@ -143,7 +143,7 @@ namespace SelviMex.Views {
             itemsLayout.ItemSpacing = 0.0;
             articlesView.ItemsLayout = itemsLayout;
 
-            var articleLoader = new AltHomepage.d() {
+            var articleLoader = new AltHomepage.ArticleTeaserTemplateLoader() {
                 root = this
             };
             var articleTemplate = new DataTemplate(articleLoader.LoadDataTemplate);
@@ -166,7 +166,7 @@ namespace SelviMex.Views {
         /// advert marker, headline and teaser. Taps reach the commands through cv's BindingContext
         /// and pass the article itself.
         /// </summary>
-        sealed class d {
+        sealed class ArticleTeaserTemplateLoader {
             internal object[] parentValues;
             internal AltHomepage root;
 
