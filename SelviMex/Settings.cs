@@ -32,7 +32,7 @@ namespace SelviMex
         /// bases.
         /// </summary>
         public static string ImageTeaserBaseUrl => $"https://images.example/magazine/thumb_360x203";
-        public static string ImageDetaillBaseUrl => $"https://images.example/magazine/thumb_750x422";
+        public static string ImageDetailBaseUrl => $"https://images.example/magazine/thumb_750x422";
         public static string BaseMediaUrl => $"https://media1.dealer-news.example";
     }
 }

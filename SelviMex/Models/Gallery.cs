@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace SelviMex.Models
 {
     /// <summary>
-    /// A picture gallery; the teaser shows ImageUrl after Settings.ImageDetaillBaseUrl.
+    /// A picture gallery; the teaser shows ImageUrl after Settings.ImageDetailBaseUrl.
     /// </summary>
     public class Gallery
     {

@@ -155,7 +155,7 @@ namespace SelviMex.Views
                 RetryCount = 0,
                 RetryDelay = 250,
                 BitmapOptimizations = false,
-                Source = Settings.ImageDetaillBaseUrl + gallery.ImageUrl,
+                Source = Settings.ImageDetailBaseUrl + gallery.ImageUrl,
             };
 
             galleryTeaserImage.SetBinding(HeightRequestProperty, new Binding(nameof(ImgHeightRequest)));
@@ -258,9 +258,6 @@ namespace SelviMex.Views
                     }
                 }
             };
-            // This is the same layout object, so the tag label is appended next to the date.
-            StackLayout ArticleTealLayoutTop = ArticleTopLayout;
-
             if (article.HasTag)
             {
                 FormattedString fsArticleTagTeaser = new FormattedString();
@@ -274,10 +271,10 @@ namespace SelviMex.Views
 
                 lTagTitle.GestureRecognizers.Add(tag_tapGestureRecognizer);
 
-                ArticleTealLayoutTop.Children.Add(lTagTitle);
+                ArticleTopLayout.Children.Add(lTagTitle);
             }
 
-            StackLayout ArticleStackLayoutTealerHeadline = new StackLayout
+            StackLayout ArticleStackLayoutTeaserHeadline = new StackLayout
             {
                 Padding = new Thickness(20, 5, 20, 5),
                 Children =
@@ -290,7 +287,7 @@ namespace SelviMex.Views
                 }
             };
 
-            ArticleStackLayoutTealerHeadline.GestureRecognizers.Add(article_tapGestureRecognizer);
+            ArticleStackLayoutTeaserHeadline.GestureRecognizers.Add(article_tapGestureRecognizer);
 
             FormattedString fsArticleTeaserText = new FormattedString();
 
@@ -312,7 +309,7 @@ namespace SelviMex.Views
                 TextDecorations = TextDecorations.Underline
             });
 
-            StackLayout ArticleStackLayoutTealerText = new StackLayout
+            StackLayout ArticleStackLayoutTeaserText = new StackLayout
             {
                 Padding = new Thickness(20, 5, 20, 5),
                 Children =
@@ -324,16 +321,16 @@ namespace SelviMex.Views
                 }
             };
 
-            ArticleStackLayoutTealerText.GestureRecognizers.Add(article_tapGestureRecognizer);
+            ArticleStackLayoutTeaserText.GestureRecognizers.Add(article_tapGestureRecognizer);
 
             StackLayout ArticleStackLayout = new StackLayout
             {
                 Children =
                 {
                     teaserGrid,
-                    ArticleTealLayoutTop,
-                    ArticleStackLayoutTealerHeadline,
-                    ArticleStackLayoutTealerText,
+                    ArticleTopLayout,
+                    ArticleStackLayoutTeaserHeadline,
+                    ArticleStackLayoutTeaserText,
                     new BoxView
                     {
                         Style = (Style)Application.Current.Resources["BaseSeparator"]
