@@ -205,8 +205,6 @@ namespace SelviMex.ViewModels
         private void MoveToNextPosition()
         {
             this.Position = this.Position + 1;
-            var testVal = Position;
-            this.Position = testVal;
         }
 
         /// <summary>
@@ -215,12 +213,12 @@ namespace SelviMex.ViewModels
         /// </summary>
         private bool LastPositionReached()
         {
-            return Position == (1);
+            return Position == 1;
         }
         
         private bool SecondPositionReached()
         {
-            return Position == (0);
+            return Position == 0;
         }
 
         private void UpdateSkipButtonText()

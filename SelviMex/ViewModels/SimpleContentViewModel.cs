@@ -5,8 +5,7 @@ using SelviMex.Models;
 using SelviMex.Services;
 using MvvmHelpers.Commands;
 using Xamarin.Forms;
-using IQueryAttributable = Xamarin.Forms.IQueryAttributable;
-using HttpUtility = System.Net.WebUtility;
+using System.Net;
 
 namespace SelviMex.ViewModels
 {
@@ -38,7 +37,7 @@ namespace SelviMex.ViewModels
         /// </summary>
         public async void ApplyQueryAttributes(IDictionary<string, string> query)
         {
-            var id = HttpUtility.UrlDecode(query["id"]);
+            var id = WebUtility.UrlDecode(query["id"]);
             await LoadSimpleContent(id);
         }
 

@@ -19,9 +19,6 @@ namespace SelviMex.Views
         {
             base.OnAppearing();
 
-            // BindingContext is set by the code-built InitializeComponent, so this cast works only after
-            // InitializeComponent; reading it earlier would give null.
-            var vm = ((HomeViewModel)BindingContext);
             // Logs the home screen's view each time the page is shown.
             vm.TrackView();
         }
