@@ -68,7 +68,7 @@ namespace SelviMex.Views
 
                     // On Android each text block gets 15 extra bottom margin; other platforms keep
                     // the margin of 20 on the sides only.
-                    if (Device.RuntimePlatform == "Android")
+                    if (Device.RuntimePlatform == Device.Android)
                     {
                         html.Margin = new Thickness(20, 0, 20, 15);
                     }
@@ -290,7 +290,7 @@ namespace SelviMex.Views
 
                             };
 
-                            if (Device.RuntimePlatform == "Android")
+                            if (Device.RuntimePlatform == Device.Android)
                             {
                                 html.Margin = new Thickness(20, 0, 20, 15);
                             }
@@ -325,7 +325,7 @@ namespace SelviMex.Views
 
                             };
 
-                            if (Device.RuntimePlatform == "Android")
+                            if (Device.RuntimePlatform == Device.Android)
                             {
                                 html.Margin = new Thickness(20, 0, 20, 15);
                             }

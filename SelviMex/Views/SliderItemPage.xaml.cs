@@ -273,7 +273,7 @@ namespace SelviMex.Views
                         {
                             // On Android each paragraph gets 15 extra bottom margin. Other
                             // platforms get only the 20 side margins.
-                            stack.Children.Add(new LabelHtml.Forms.Plugin.Abstractions.HtmlLabel() { Text = htmlText.Html, FontFamily = "RobotoLight", FontSize = 14, LineHeight = 1.3, Padding  = new Thickness(0), TextType = TextType.Html, Margin = (Device.RuntimePlatform=="Android")? new Thickness(20, 0, 20, 15): new Thickness(20, 0)  });                            
+                            stack.Children.Add(new LabelHtml.Forms.Plugin.Abstractions.HtmlLabel() { Text = htmlText.Html, FontFamily = "RobotoLight", FontSize = 14, LineHeight = 1.3, Padding  = new Thickness(0), TextType = TextType.Html, Margin = (Device.RuntimePlatform==Device.Android)? new Thickness(20, 0, 20, 15): new Thickness(20, 0)  });                            
                         }
                     }
                 }                                              
